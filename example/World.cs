@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BepInEx;
 using BepInEx.Bootstrap;
-using BepInEx.Configuration;
 using ConditionalConfigSync;
 using TMPro;
 using UnityEngine;
@@ -43,7 +42,7 @@ namespace ChestPeek.Example
             wardedChest = Chest("Warded chest", player, 200f, "Wood", 5);
             Chest("Ward", otherPlayer, 205f).AddComponent<PrivateArea>();
             cart = Chest("Cart", player, 30f);
-            Fill(Add("Container", 30f), "Stone", 20, "Wood", 30).transform.SetParent(cart.transform, false);
+            Fill(Add("Container", 30f, cart.transform), "Stone", 20, "Wood", 30);
             cart.AddComponent<Vagon>();
             armorStand = Chest("Armor stand", null, 40f);
             ArmorStand stand = armorStand.AddComponent<ArmorStand>();
@@ -59,11 +58,8 @@ namespace ChestPeek.Example
             World world = new World();
             world.Load(args.Contains("configsync"));
             foreach (ConfigSync sync in ConfigSync.ConfigSyncs)
-            {
-                Console.WriteLine("ConfigSync " + sync.Name + ", locked by " + sync.LockingConfigEntry.Definition.Key);
-                foreach (KeyValuePair<ConfigEntryBase, ConfigSyncMode> entry in sync.Entries)
-                    Console.WriteLine("  " + entry.Key.Definition.Key + ": " + entry.Value);
-            }
+                Console.WriteLine("ConfigSync " + sync.Name + ", locked by " + sync.LockingConfigEntry.Definition.Key
+                    + string.Concat(sync.Entries.Select(entry => "\n  " + entry.Key.Definition.Key + ": " + entry.Value)));
             foreach (GameObject target in new[] { world.ownChest, world.unbuiltChest, world.privateChest,
                 world.wardedChest, world.cart, world.armorStand, world.tombstone })
                 world.Print(target);
@@ -105,9 +101,10 @@ namespace ChestPeek.Example
             return string.Join("\n", lines);
         }
 
-        private static GameObject Add(string name, float x = 0f)
+        private static GameObject Add(string name, float x = 0f, Transform parent = null)
         {
             GameObject added = new GameObject(name);
+            if (parent != null) added.transform.SetParent(parent, false);
             added.transform.position = new Vector3(x, 0f, 0f);
             return added;
         }

@@ -83,15 +83,9 @@ public class ArmorStand : MonoBehaviour
 {
     private ZNetView m_nview;
     /// Each slot's item name, "" when empty.
-    private readonly List<string> m_slots = new List<string>();
+    private readonly string[] m_slots = { "", "", "" };
     private void Awake() { m_nview = GetComponent<ZNetView>(); }
-
-    public void SetVisualItem(int index, string itemName)
-    {
-        while (m_slots.Count <= index) m_slots.Add("");
-        m_slots[index] = itemName;
-    }
-
+    public void SetVisualItem(int index, string itemName) { m_slots[index] = itemName; }
     private int GetAttachedItem(int index) => m_slots[index].Length == 0 ? 0 : m_slots[index].GetHashCode();
 }
 

@@ -19,10 +19,7 @@ namespace UnityEngine
             (float)System.Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) + (a.z - b.z) * (a.z - b.z));
     }
 
-    public class Object
-    {
-        public string name;
-    }
+    public class Object { public string name; }
 
     public class Sprite : Object { }
 
@@ -87,10 +84,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() where T : Component => gameObject.GetComponentInParent<T>();
     }
 
-    public class Behaviour : Component
-    {
-        public bool enabled = true;
-    }
+    public class Behaviour : Component { public bool enabled = true; }
 
     public class MonoBehaviour : Behaviour { }
 
@@ -118,18 +112,12 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public class Image : MonoBehaviour
-    {
-        public Sprite sprite;
-    }
+    public class Image : MonoBehaviour { public Sprite sprite; }
 }
 
 namespace TMPro
 {
-    public class TMP_Text : UnityEngine.MonoBehaviour
-    {
-        public string text;
-    }
+    public class TMP_Text : UnityEngine.MonoBehaviour { public string text; }
 
     public class TextMeshProUGUI : TMP_Text { }
 }
