@@ -21,7 +21,7 @@ namespace ChestPeek
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void Initialize(string guid, string name, string version)
         {
-            ConditionalConfigSync.ConfigSync sync = new ConditionalConfigSync.ConfigSync(guid);
+            ConfigSync sync = new ConfigSync(guid);
             sync.DisplayName = name;
             sync.CurrentVersion = version;
             sync.MinimumRequiredVersion = version;
