@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using HarmonyLib;
@@ -22,8 +24,8 @@ namespace ChestPeek
         private static readonly FieldInfo slotsField =
             AccessTools.Field(typeof(ArmorStand), "m_slots");
 
-        private static readonly System.Func<ArmorStand, int, int> attachedItem =
-            AccessTools.MethodDelegate<System.Func<ArmorStand, int, int>>(
+        private static readonly Func<ArmorStand, int, int> attachedItem =
+            AccessTools.MethodDelegate<Func<ArmorStand, int, int>>(
                 AccessTools.Method(typeof(ArmorStand), "GetAttachedItem", new[] { typeof(int) }));
 
         internal static ArmorStand Hovered(GameObject hover)
@@ -43,7 +45,7 @@ namespace ChestPeek
             // Without a valid view or an ObjectDB, the result is the empty list, never null.
             if (view == null || !view.IsValid() || ObjectDB.instance == null) return items;
 
-            System.Collections.ICollection slots = slotsField.GetValue(stand) as System.Collections.ICollection;
+            ICollection slots = slotsField.GetValue(stand) as ICollection;
             if (slots == null) return items;
 
             for (int i = 0; i < slots.Count; i++)
